@@ -959,6 +959,7 @@ namespace UniverseBeyond
             if (nObjectIndex == 12)
             {
                 this.ob[13].room = 0; // Take off belt
+                this.canisterHooked = false;
                 return;
             }
 
@@ -1057,9 +1058,9 @@ namespace UniverseBeyond
                     break;
                 }
 
-                // Looking at the stumps hands over the nozzle handle the first time only, while it
-                // is still out of play (0).
-                if (this.ob[24].room == 0)
+                // Looking at the stumps hands over the nozzle handle the first time only, while
+                // neither the handle (24) nor the lit handle (38) is in play (0).
+                if (this.ob[24].room == 0 && this.ob[38].room == 0)
                 {
                     this.szActionDescription += "Something jumps into your hands.\n";
                     this.ob[24].room = 18;
@@ -1969,6 +1970,7 @@ namespace UniverseBeyond
 
                 this.szActionDescription += "Ok\n";
                 this.ob[13].room = 0;
+                this.canisterHooked = false;
                 return;
             }
 
@@ -2065,11 +2067,12 @@ namespace UniverseBeyond
                 this.owner.EnableSaveGameMenuItem(true);
               }
             }
+
+            // show_room runs only after a load that succeeded, so a cancelled or failed load does
+            // not run the survival checks again.
+            this.show_room();
           }
 
-          // show_room runs even when the load was cancelled or failed, so the room text always
-          // reflects current state.
-          this.show_room();
           this.InvalidateVisual();
         }
 
@@ -2134,6 +2137,7 @@ namespace UniverseBeyond
             }
             catch (Exception ex)
             {
+              srIn.Close();
               this.szActionDescription += "Error reading \"" + szFilename + "\":\n" + ex.Message + "\n";
               // Fields read before the failure are already overwritten, so the game is ended
               // rather than continued from a mixed state.
