@@ -89,7 +89,7 @@ namespace UniverseBeyond
             // 1, show_room adds nothing to it.
             szActionDescription = "Welcome to Cape Canaveral!  Now get lost.\n";
 
-            this.textBox1.Focus();
+            this.textBoxCommand.Focus();
         }
 
         /// <summary>
@@ -312,7 +312,7 @@ namespace UniverseBeyond
         {
           // The log is drawn upward from just above the input box, so the newest lines stay next
           // to the prompt.
-          Point ptInputBox = this.textBox1.TranslatePoint(new Point(0, 0), this);
+          Point ptInputBox = this.textBoxCommand.TranslatePoint(new Point(0, 0), this);
           FormattedText ft = new FormattedText(this.szActionDescription, System.Globalization.CultureInfo.CurrentCulture,
             FlowDirection.LeftToRight, new Typeface("Verdana"), 12, System.Windows.Media.Brushes.Black);
 
@@ -330,7 +330,7 @@ namespace UniverseBeyond
 
           // The prompt label is shown only while input is possible, that is, while the game is
           // running.
-          if (this.textBox1.Visibility == Visibility.Visible)
+          if (this.textBoxCommand.Visibility == Visibility.Visible)
           {
             ft = new FormattedText("  ------> What now? ", System.Globalization.CultureInfo.CurrentCulture,
               FlowDirection.LeftToRight, new Typeface("Verdana"), 12, System.Windows.Media.Brushes.Black);
@@ -344,11 +344,11 @@ namespace UniverseBeyond
         /// </summary>
         /// <param name="sender"> The user interface element that is handling KeyDown</param>
         /// <param name="e">Information about the parameters of the event</param>
-        private void textBox1_KeyDown(object sender, KeyEventArgs e)
+        private void textBoxCommand_KeyDown(object sender, KeyEventArgs e)
         {
           if (e.Key == System.Windows.Input.Key.Return)
           {
-            string szCommand = this.textBox1.Text;
+            string szCommand = this.textBoxCommand.Text;
             int nVerb;
             NounType eNoun;
 
@@ -359,7 +359,7 @@ namespace UniverseBeyond
 
             // The box is cleared, the log trimmed and the control redrawn even when parsing
             // failed.
-            this.textBox1.Text = String.Empty;
+            this.textBoxCommand.Text = String.Empty;
             this.trim_action_text();
             this.InvalidateVisual();
           }
@@ -1983,7 +1983,7 @@ namespace UniverseBeyond
         internal void SaveGame()
         {
           // Save is a no-op when a game is not in progress/started.
-          if (this.textBox1.Visibility != Visibility.Visible)
+          if (this.textBoxCommand.Visibility != Visibility.Visible)
           {
             return;
           }
@@ -2057,10 +2057,10 @@ namespace UniverseBeyond
           {
             // A load that succeeds after the adventure ended revives the game: the input box and
             // the save menu item come back.
-            if (this.textBox1.Visibility != Visibility.Visible)
+            if (this.textBoxCommand.Visibility != Visibility.Visible)
             {
-              this.textBox1.Visibility = Visibility.Visible;
-              this.textBox1.Focus();
+              this.textBoxCommand.Visibility = Visibility.Visible;
+              this.textBoxCommand.Focus();
 
               if (this.owner != null)
               {
@@ -2159,7 +2159,7 @@ namespace UniverseBeyond
         {
           // Hiding the input box is what ends play. SaveGame and DrawContents test this
           // visibility.
-          this.textBox1.Visibility = Visibility.Hidden;
+          this.textBoxCommand.Visibility = Visibility.Hidden;
 
           if (this.owner != null)
           {

@@ -81,7 +81,7 @@ namespace UniverseBeyond.Tests
                 GameTests.Play(control, "D; W; U; U; JUMP; S; S; BEAM DOWN; PRESS WHITE; PRESS BLUE; PRESS WHITE; SAY QMY$");
 
                 Assert.Contains("Congratulations!  You've just won the game", GameTests.Play(control, "DROP BOX"));
-                Assert.Equal(Visibility.Hidden, ((TextBox)control.FindName("textBox1")).Visibility);
+                Assert.Equal(Visibility.Hidden, ((TextBox)control.FindName("textBoxCommand")).Visibility);
                 Assert.False(((MenuItem)window.FindName("menuItemSaveGame")).IsEnabled);
             });
         }
@@ -98,7 +98,7 @@ namespace UniverseBeyond.Tests
                     MainUserControl control = (MainUserControl)window.FindName("mainUserControl");
 
                     Assert.Contains(ending, GameTests.Play(control, commands));
-                    Assert.Equal(Visibility.Hidden, ((TextBox)control.FindName("textBox1")).Visibility);
+                    Assert.Equal(Visibility.Hidden, ((TextBox)control.FindName("textBoxCommand")).Visibility);
                     Assert.False(((MenuItem)window.FindName("menuItemSaveGame")).IsEnabled);
                 }
             });
@@ -111,7 +111,7 @@ namespace UniverseBeyond.Tests
         /// <returns>The control's log after the last command</returns>
         private static string Play(MainUserControl control, string commands)
         {
-            TextBox textBox1 = (TextBox)control.FindName("textBox1");
+            TextBox textBoxCommand = (TextBox)control.FindName("textBoxCommand");
             HwndSource source = new HwndSource(0, 0, 0, 0, 0, String.Empty, IntPtr.Zero);
 
             foreach (string step in commands.Split("; "))
@@ -122,9 +122,9 @@ namespace UniverseBeyond.Tests
                     GameTests.withWhatAnswers.Enqueue(step.Substring(nAnswer + 2).TrimEnd(']'));
                 }
 
-                textBox1.Text = nAnswer != -1 ? step.Substring(0, nAnswer) : step;
-                textBox1.RaiseEvent(new KeyEventArgs(Keyboard.PrimaryDevice, source, 0, Key.Return) { RoutedEvent = Keyboard.KeyDownEvent });
-                Assert.Equal(String.Empty, textBox1.Text);
+                textBoxCommand.Text = nAnswer != -1 ? step.Substring(0, nAnswer) : step;
+                textBoxCommand.RaiseEvent(new KeyEventArgs(Keyboard.PrimaryDevice, source, 0, Key.Return) { RoutedEvent = Keyboard.KeyDownEvent });
+                Assert.Equal(String.Empty, textBoxCommand.Text);
             }
 
             source.Dispose();
