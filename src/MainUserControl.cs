@@ -1544,10 +1544,9 @@ namespace UniverseBeyond
                 break;
 
               case NounType.NORT: case NounType.SOUT: case NounType.EAST: case NounType.WEST: case NounType.UP: case NounType.DOWN:
-                // NounType places NORT..DOWN at 34..39, so subtracting 34 gives exit indices 0..5
-                // (north, south, east, west, up, down). Inserting or reordering enum members
-                // before NORT shifts this offset.
-                this.move_dir((int)noun - 34);
+                // NORT..DOWN follow each other in NounType, so the offset from NORT gives exit
+                // indices 0..5 (north, south, east, west, up, down).
+                this.move_dir(noun - NounType.NORT);
                 break;
               default:
                 this.szActionDescription += "There is no way to go that direction.\n";
