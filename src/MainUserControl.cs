@@ -1994,7 +1994,7 @@ namespace UniverseBeyond
 
           if (result.HasValue)
           {
-            if ((bool)result == true)
+            if (result == true)
             {
               string szFilename = saveFileDialog.FileName;
 
@@ -2082,7 +2082,7 @@ namespace UniverseBeyond
           openFileDialog.Filter = "Save files (.sav)|*.sav";
           Nullable<bool> result = openFileDialog.ShowDialog();
 
-          if (result.HasValue == true && (bool)result == true)
+          if (result.HasValue == true && result == true)
           {
             string szFilename = openFileDialog.FileName;
 
